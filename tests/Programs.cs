@@ -17,9 +17,15 @@ namespace Samples.Tests
 			return info;
 		}
 
+		// The path of a built program.
+		public static string Built(string program)
+		{
+			return Path.Combine(AppContext.BaseDirectory, program);
+		}
+
 		public static string Run(string program, params string[] args)
 		{
-			return Run(Info(Path.Combine(AppContext.BaseDirectory, program), args));
+			return Run(Info(Built(program), args));
 		}
 
 		// Returns what the program printed to its output and error streams once it has ended.

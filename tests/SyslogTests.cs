@@ -19,7 +19,7 @@ namespace Samples.Tests
 
 			public Server(params string[] args)
 			{
-				ProcessStartInfo info = Programs.Info("script", "-qec", "'" + Path.Combine(AppContext.BaseDirectory, "SyslogServer") + "' " + string.Join(" ", args), "/dev/null");
+				ProcessStartInfo info = Programs.Info("script", "-qec", "'" + Programs.Built("SyslogServer") + "' " + string.Join(" ", args), "/dev/null");
 				info.RedirectStandardInput = true;
 				_process = Process.Start(info);
 				_process.OutputDataReceived += (sender, e) => _output += e.Data + "\n";

@@ -1,4 +1,3 @@
-using System;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
@@ -40,7 +39,7 @@ namespace Samples.Tests
 
 		private ProcessStartInfo Info(int port)
 		{
-			return Programs.Info(Path.Combine(AppContext.BaseDirectory, "TlsEcho"), "localhost:" + port);
+			return Programs.Info(Programs.Built("TlsEcho"), "localhost:" + port);
 		}
 
 		[Fact]

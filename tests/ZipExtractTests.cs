@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using System.IO.Compression;
 using Xunit;
@@ -20,7 +19,7 @@ namespace Samples.Tests
 
 		private string Run(params string[] args)
 		{
-			var info = Programs.Info(Path.Combine(AppContext.BaseDirectory, "ZipExtract"), args);
+			var info = Programs.Info(Programs.Built("ZipExtract"), args);
 			info.WorkingDirectory = _folder;
 			return Programs.Run(info);
 		}
