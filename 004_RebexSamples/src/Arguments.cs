@@ -72,9 +72,14 @@ namespace Rebex.Samples
             // Parse the operation
             try
             {
-                // Matching ignores case, so "ENCRYPT" also works. An unknown name raises
-                // ArgumentException, which is rewrapped so that Main shows the usage help.
+                // Matching ignores case, so "ENCRYPT" also works. An unknown name or a number that
+                // is no member raises ArgumentException, which is rewrapped so that Main shows the
+                // usage help.
                 this.Operation = (Operation)Enum.Parse(typeof(Operation), args[0], true);
+                if (!Enum.IsDefined(typeof(Operation), this.Operation))
+                {
+                    throw new ArgumentException();
+                }
             }
             catch (ArgumentException)
             {
